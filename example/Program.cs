@@ -82,6 +82,7 @@ public static class Program
             string command = words.Length > 0 ? words[0] : "";
             Transform board = game.spawner.transform;
             int index = -1;
+            double seconds = 0;
             if (command == "click" || command == "enter" || command == "exit")
             {
                 if (words.Length != 2 || !int.TryParse(words[1], out index) || index < 0 || index >= board.childCount)
@@ -90,7 +91,7 @@ public static class Program
                     continue;
                 }
             }
-            else if (command == "wait" && (words.Length != 2 || !double.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out _)))
+            else if (command == "wait" && (words.Length != 2 || !double.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)))
                 command = "";
 
             CardItem card = index >= 0 ? board.GetChild(index).GetComponent<CardItem>() : null;
@@ -104,7 +105,7 @@ public static class Program
                 case "click": card.OnPointerClick(new PointerEventData()); break;
                 case "enter": card.OnPointerEnter(new PointerEventData()); break;
                 case "exit": card.OnPointerExit(new PointerEventData()); break;
-                case "wait": Run(double.Parse(words[1], CultureInfo.InvariantCulture)); break;
+                case "wait": Run(seconds); break;
                 default:
                     Console.WriteLine($"unknown command: {line}");
                     continue;
