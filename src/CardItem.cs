@@ -49,7 +49,7 @@ public class CardItem : MonoBehaviour, IPointerClickHandler, IPointerEnterHandle
     // Hover feedback
     public void OnPointerEnter(PointerEventData eventData)
     {
-        // Only proceed if hte card hasn't been flipped up yet
+        // Only proceed if the card hasn't been flipped up yet
         if (!IsFaceUp && !IsMatched)
         {
             // Visual feedback: Grow card slightly on hover
